@@ -1,0 +1,14 @@
+using System;
+
+namespace MDTWebAPI.Entities
+{
+    public class LocationRoles
+    {
+        public string Location { get; set; }
+        public string DefaultGateway { get; set; }
+        public string Type { get; set; }
+        public int ID { get; set; }
+        public int Sequence { get; set; }
+        public string Role { get; set; }
+    }
+}

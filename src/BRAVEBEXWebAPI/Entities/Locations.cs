@@ -1,0 +1,8 @@
+namespace MDTWebAPI.Entities
+{
+    public class Locations
+    {
+        public string Location { get; set; }
+        public string DefaultGateway { get; set; }
+    }
+}

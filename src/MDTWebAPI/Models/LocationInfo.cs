@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace MDTWebAPI.Models
+{
+    public class LocationInfo
+    {
+        [Required]
+        public string DefaultGateway { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace MDTWebAPI.Models;
+
+public class MDTLocationInfo
+{
+    [Required]
+    public string DefaultGateway { get; set; } = null!;
+}
