@@ -31,7 +31,7 @@ namespace MDTWebAPI.Controllers
             return response;
         }
 
-        [HttpPost("api/v{version:apiVersion}/CSettings"), ProducesResponseType(typeof(ComputerSettings), StatusCodes.Status200OK)]
+        [NonAction, ProducesResponseType(typeof(ComputerSettings), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -55,7 +55,7 @@ namespace MDTWebAPI.Controllers
             return response;
         }
 
-        [HttpPost("api/v{version:apiVersion}/CPackages"), ProducesResponseType(typeof(ComputerPackages), StatusCodes.Status200OK)]
+        [NonAction, ProducesResponseType(typeof(ComputerPackages), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -79,7 +79,7 @@ namespace MDTWebAPI.Controllers
             return response;
         }
 
-        [HttpPost("api/v{version:apiVersion}/CApps"), ProducesResponseType(typeof(ComputerApplications), StatusCodes.Status200OK)]
+        [NonAction, ProducesResponseType(typeof(ComputerApplications), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -103,7 +103,7 @@ namespace MDTWebAPI.Controllers
             return response;
         }
 
-        [HttpPost("api/v{version:apiVersion}/CAdmins"), ProducesResponseType(typeof(ComputerAdministrators), StatusCodes.Status200OK)]
+        [NonAction, ProducesResponseType(typeof(ComputerAdministrators), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -127,7 +127,7 @@ namespace MDTWebAPI.Controllers
             return response;
         }
 
-        [HttpPost("api/v{version:apiVersion}/CRoles"), ProducesResponseType(typeof(ComputerRoles), StatusCodes.Status200OK)]
+        [NonAction, ProducesResponseType(typeof(ComputerRoles), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]

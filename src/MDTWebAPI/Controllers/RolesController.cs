@@ -52,7 +52,7 @@ namespace MDTWebAPI.Controllers
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> GetRoleSettingsAsync([FromQuery] RoleInfo rModel)
+        public async Task<ActionResult> GetRoleSettingsAsync([FromQuery] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "get", "RSettings");
             return response;
@@ -72,14 +72,14 @@ namespace MDTWebAPI.Controllers
         /// <response code="404">No role settings found</response>
         /// <response code="405">Method not allowed</response>
         /// <response code="500">Internal server error</response>
-        [HttpPost("api/v{version:apiVersion}/RSettings")]
+        [NonAction]
         [ProducesResponseType(typeof(RoleSettings), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> PostRoleSettingsAsync([FromForm] RoleInfo rModel)
+        public async Task<ActionResult> PostRoleSettingsAsync([FromForm] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "post", "RSettings");
             return response;
@@ -106,7 +106,7 @@ namespace MDTWebAPI.Controllers
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> GetRolePackagesAsync([FromQuery] RoleInfo rModel)
+        public async Task<ActionResult> GetRolePackagesAsync([FromQuery] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "get", "RPackages");
             return response;
@@ -126,14 +126,14 @@ namespace MDTWebAPI.Controllers
         /// <response code="404">No role packages found</response>
         /// <response code="405">Method not allowed</response>
         /// <response code="500">Internal server error</response>
-        [HttpPost("api/v{version:apiVersion}/RPackages")]
+        [NonAction]
         [ProducesResponseType(typeof(RolePackages), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> PostRolePackagesAsync([FromForm] RoleInfo rModel)
+        public async Task<ActionResult> PostRolePackagesAsync([FromForm] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "post", "RPackages");
             return response;
@@ -160,7 +160,7 @@ namespace MDTWebAPI.Controllers
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> GetRoleAppsAsync([FromQuery] RoleInfo rModel)
+        public async Task<ActionResult> GetRoleAppsAsync([FromQuery] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "get", "RApps");
             return response;
@@ -180,14 +180,14 @@ namespace MDTWebAPI.Controllers
         /// <response code="404">No role applications found</response>
         /// <response code="405">Method not allowed</response>
         /// <response code="500">Internal server error</response>
-        [HttpPost("api/v{version:apiVersion}/RApps")]
+        [NonAction]
         [ProducesResponseType(typeof(RoleApplications), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> PostRoleAppsAsync([FromForm] RoleInfo rModel)
+        public async Task<ActionResult> PostRoleAppsAsync([FromForm] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "post", "RApps");
             return response;
@@ -214,7 +214,7 @@ namespace MDTWebAPI.Controllers
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> GetRoleAdminsAsync([FromQuery] RoleInfo rModel)
+        public async Task<ActionResult> GetRoleAdminsAsync([FromQuery] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "get", "RAdmins");
             return response;
@@ -234,20 +234,20 @@ namespace MDTWebAPI.Controllers
         /// <response code="404">No role administrators found</response>
         /// <response code="405">Method not allowed</response>
         /// <response code="500">Internal server error</response>
-        [HttpPost("api/v{version:apiVersion}/RAdmins")]
+        [NonAction]
         [ProducesResponseType(typeof(RoleAdministrators), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
         [ProducesResponseType(StatusCodes.Status405MethodNotAllowed)]
         [ProducesResponseType(StatusCodes.Status500InternalServerError)]
-        public async Task<ActionResult> PostRoleAdminsAsync([FromForm] RoleInfo rModel)
+        public async Task<ActionResult> PostRoleAdminsAsync([FromForm] MDTRoleInfo rModel)
         {
             ActionResult response = await GetRoleInfoAsync(rModel, "post", "RAdmins");
             return response;
         }
 
-        private async Task<ActionResult> GetRoleInfoAsync(RoleInfo rModel, string method, string section)
+        private async Task<ActionResult> GetRoleInfoAsync(MDTRoleInfo rModel, string method, string section)
         {
             // Initialize variables
             MakeModelInfo mmInfo = new();
@@ -261,7 +261,7 @@ namespace MDTWebAPI.Controllers
                 }
 
                 var computerParameters = new Dictionary<string, string>();
-                var locationParameters = new LocationInfo();
+                var locationParameters = new MDTLocationInfo();
                 var makemodelParameters = new Dictionary<string, string>();
                 var queryOrder = new List<string>();
 
@@ -355,7 +355,7 @@ namespace MDTWebAPI.Controllers
             }
         }
 
-        private static void ParseParameter(Dictionary<string, string> computerParameters, LocationInfo locationParameters, Dictionary<string, string> makemodelParameters, List<string> queryOrder, KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues> parameter)
+        private static void ParseParameter(Dictionary<string, string> computerParameters, MDTLocationInfo locationParameters, Dictionary<string, string> makemodelParameters, List<string> queryOrder, KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues> parameter)
         {
             if (string.IsNullOrEmpty((string)parameter.Value) is false)
             {
@@ -387,7 +387,7 @@ namespace MDTWebAPI.Controllers
             }
         }
 
-        private async Task GetRoles(Dictionary<string, string> computerParameters, LocationInfo locationParameters, MakeModelInfo mmInfo, List<string> queryOrder, List<string> roles)
+        private async Task GetRoles(Dictionary<string, string> computerParameters, MDTLocationInfo locationParameters, MakeModelInfo mmInfo, List<string> queryOrder, List<string> roles)
         {
             foreach (var item in queryOrder)
             {
@@ -408,7 +408,7 @@ namespace MDTWebAPI.Controllers
                         }
                         break;
                     case "DefaultGateway":
-                        List<LocationRoles> locations = await _repo.GetLRolesAsync(locationParameters);
+                        List<LocationRoles> locations = await _repo.GetMDTLRolesAsync(locationParameters);
 
                         foreach (LocationRoles location in locations)
                         {

@@ -7,6 +7,6 @@ namespace MDTWebAPI.Models
         public string? SerialNumber { get; set; }
         public string? AssetTag { get; set; }
         public string? UUID { get; set; }
-        public string? MacAddress { get; set; }
+        public List<string>? MacAddress { get; set; }
     }
 }

@@ -5,6 +5,6 @@ namespace MDTWebAPI.Models
     public class LocationInfo
     {
         [Required]
-        public string DefaultGateway { get; set; }
+        public List<string> DefaultGateway { get; set; }
     }
 }

@@ -14,5 +14,8 @@ namespace MDTWebAPI.Models
         public string? Model { get; set; }
 
         public string? DefaultGateway { get; set; }
+
+        [Required]
+        public List<string> Role { get; set; }
     }
 }

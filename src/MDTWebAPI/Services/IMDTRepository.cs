@@ -6,20 +6,21 @@ namespace MDTWebAPI.Services
     public interface IMDTRepository
     {
         #region Computers endpoints
-        Task<List<ComputerAdministrators>>  GetCAdminsAsync(Dictionary<string, string> inputParameters);
-        Task<List<ComputerApplications>>    GetCAppsAsync(Dictionary<string, string> inputParameters);
-        Task<List<ComputerPackages>>        GetCPackagesAsync(Dictionary<string, string> inputParameters);
-        Task<List<ComputerRoles>>           GetCRolesAsync(Dictionary<string, string> inputParameters);
-        Task<List<ComputerSettings>>        GetCSettingsAsync(Dictionary<string, string> inputParameters);
+        Task<List<ComputerAdministrators>>  GetCAdminsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<ComputerApplications>>    GetCAppsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<ComputerPackages>>        GetCPackagesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<ComputerRoles>>           GetCRolesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<ComputerSettings>>        GetCSettingsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
         #endregion Computer endpoints
 
         #region Locations endpoints
-        Task<List<LocationAdministrators>>  GetLAdminsAsync(LocationInfo lModel);
-        Task<List<LocationApplications>>    GetLAppsAsync(LocationInfo lModel);
-        Task<List<LocationPackages>>        GetLPackagesAsync(LocationInfo lModel);
-        Task<List<LocationRoles>>           GetLRolesAsync(LocationInfo lModel);
-        Task<List<Locations>>               GetLocationsAsync(LocationInfo lModel);
-        Task<List<LocationSettings>>        GetLSettingsAsync(LocationInfo model);
+        Task<List<LocationAdministrators>>  GetLAdminsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<LocationApplications>>    GetLAppsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<LocationPackages>>        GetLPackagesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<LocationRoles>>           GetLRolesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<Locations>>               GetLocationsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<LocationSettings>>        GetLSettingsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters);
+        Task<List<LocationRoles>>           GetMDTLRolesAsync(MDTLocationInfo lModel);
         #endregion Locations endpoints
 
         #region MakeModels endpoints

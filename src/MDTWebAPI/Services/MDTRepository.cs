@@ -17,7 +17,7 @@ namespace MDTWebAPI.Services
             _db = context;
         }
 
-        public async Task<List<ComputerAdministrators>> GetCAdminsAsync(Dictionary<string, string> inputParameters)
+        public async Task<List<ComputerAdministrators>> GetCAdminsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
             List<ComputerAdministrators> dbCSettings = new List<ComputerAdministrators>();
             System.Linq.Expressions.Expression<Func<ComputerAdministrators, bool>> predicate;
@@ -51,7 +51,7 @@ namespace MDTWebAPI.Services
 
         }
 
-        public async Task<List<ComputerApplications>> GetCAppsAsync(Dictionary<string, string> inputParameters)
+        public async Task<List<ComputerApplications>> GetCAppsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
             List<ComputerApplications> dbCSettings = new List<ComputerApplications>();
             System.Linq.Expressions.Expression<Func<ComputerApplications, bool>> predicate;
@@ -86,7 +86,7 @@ namespace MDTWebAPI.Services
 
         }
 
-        public async Task<List<ComputerPackages>> GetCPackagesAsync(Dictionary<string, string> inputParameters)
+        public async Task<List<ComputerPackages>> GetCPackagesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
             List<ComputerPackages> dbCSettings = new List<ComputerPackages>();
             System.Linq.Expressions.Expression<Func<ComputerPackages, bool>> predicate;
@@ -119,7 +119,7 @@ namespace MDTWebAPI.Services
             return result;
         }
 
-        public async Task<List<ComputerRoles>> GetCRolesAsync(Dictionary<string, string> inputParameters)
+        public async Task<List<ComputerRoles>> GetCRolesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
             List<ComputerRoles> dbCSettings = new List<ComputerRoles>();
             System.Linq.Expressions.Expression<Func<ComputerRoles, bool>> predicate;
@@ -151,7 +151,7 @@ namespace MDTWebAPI.Services
             return result;
         }
 
-        public async Task<List<ComputerSettings>> GetCSettingsAsync(Dictionary<string, string> inputParameters)
+        public async Task<List<ComputerSettings>> GetCSettingsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
             List<ComputerSettings> dbCSettings = new List<ComputerSettings>();
             System.Linq.Expressions.Expression<Func<ComputerSettings, bool>> predicate;
@@ -184,39 +184,51 @@ namespace MDTWebAPI.Services
             
             return result;
         }
-        public async Task<List<LocationAdministrators>> GetLAdminsAsync(LocationInfo lModel)
+        public async Task<List<LocationAdministrators>> GetLAdminsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            var result = await _db.LocationAdministrators.Where(a => a.DefaultGateway == lModel.DefaultGateway).ToListAsync();
+            List<string> gateways = inputParameters.Select(p => p.Value).ToList();
+            var result = await _db.LocationAdministrators.Where(a => gateways.Contains(a.DefaultGateway)).ToListAsync();
             return result;
         }
 
-        public async Task<List<LocationApplications>> GetLAppsAsync(LocationInfo lModel)
+        public async Task<List<LocationApplications>> GetLAppsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            var result = await _db.LocationApplications.Where(a => a.DefaultGateway == lModel.DefaultGateway).OrderBy(s => s.Sequence).ToListAsync();
+            List<string> gateways = inputParameters.Select(p => p.Value).ToList();
+            var result = await _db.LocationApplications.Where(a => gateways.Contains(a.DefaultGateway)).OrderBy(s => s.Sequence).ToListAsync();
             return result;
         }
 
-        public async Task<List<Locations>> GetLocationsAsync(LocationInfo lModel)
+        public async Task<List<Locations>> GetLocationsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            var result = await _db.Locations.Where(a => a.DefaultGateway == lModel.DefaultGateway).ToListAsync();
+            List<string> gateways = inputParameters.Select(p => p.Value).ToList();
+            var result = await _db.Locations.Where(a => gateways.Contains(a.DefaultGateway)).ToListAsync();
             return result;
         }
 
-        public async Task<List<LocationPackages>> GetLPackagesAsync(LocationInfo lModel)
+        public async Task<List<LocationPackages>> GetLPackagesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            var result = await _db.LocationPackages.Where(a => a.DefaultGateway == lModel.DefaultGateway).OrderBy(s => s.Sequence).ToListAsync();
+            List<string> gateways = inputParameters.Select(p => p.Value).ToList();
+            var result = await _db.LocationPackages.Where(a => gateways.Contains(a.DefaultGateway)).OrderBy(s => s.Sequence).ToListAsync();
             return result;
         }
 
-        public async Task<List<LocationRoles>> GetLRolesAsync(LocationInfo lModel)
+        public async Task<List<LocationRoles>> GetLRolesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            var result = await _db.LocationRoles.Where(a => a.DefaultGateway == lModel.DefaultGateway ).ToListAsync();
+            List<string> gateways = inputParameters.Select(p => p.Value).ToList();
+            var result = await _db.LocationRoles.Where(a => gateways.Contains(a.DefaultGateway)).ToListAsync();
             return result;
         }
 
-        public async Task<List<LocationSettings>> GetLSettingsAsync(LocationInfo lModel)
+        public async Task<List<LocationSettings>> GetLSettingsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            var result = await _db.LocationSettings.Where(a => a.DefaultGateway == lModel.DefaultGateway ).ToListAsync();
+            List<string> gateways = inputParameters.Select(p => p.Value).ToList();
+            var result = await _db.LocationSettings.Where(a => gateways.Contains(a.DefaultGateway)).ToListAsync();
+            return result;
+        }
+
+        public async Task<List<LocationRoles>> GetMDTLRolesAsync(MDTLocationInfo lModel)
+        {
+            var result = await _db.LocationRoles.Where(a => a.DefaultGateway == lModel.DefaultGateway).ToListAsync();
             return result;
         }
 
