@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Net;
+using System.Text;
 using System.Text.Json;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -30,28 +31,28 @@ public sealed class ApiFactory(bool logInputParameters = false) : WebApplication
     }
 
     /// <summary>Runs plain SQL on the database file, once the program has created its tables.</summary>
-    public void Sql(string sql)
+    public object Sql(string sql)
     {
         _ = Server;
         using var connection = new SqliteConnection($"Data Source={_database}");
         connection.Open();
         using var command = connection.CreateCommand();
         command.CommandText = sql;
-        command.ExecuteNonQuery();
+        return command.ExecuteScalar();
     }
 
-    public async Task<(HttpStatusCode Status, string Body)> GetAsync(string url, string accept = "application/json")
+    /// <summary>Sends a GET with the url's query, or a POST with the url's query as its form.</summary>
+    public async Task<(HttpStatusCode Status, string Body)> SendAsync(string method, string url, string accept = "application/json")
     {
-        using var request = new HttpRequestMessage(HttpMethod.Get, url);
+        using var request = new HttpRequestMessage(new HttpMethod(method), url);
         request.Headers.Add("Accept", accept);
+        if (method == "POST")
+        {
+            string[] parts = url.Split('?', 2);
+            request.RequestUri = new Uri(parts[0], UriKind.Relative);
+            request.Content = new StringContent(parts.Length > 1 ? parts[1] : "", Encoding.UTF8, "application/x-www-form-urlencoded");
+        }
         using var response = await CreateClient().SendAsync(request);
-        return (response.StatusCode, await response.Content.ReadAsStringAsync());
-    }
-
-    public async Task<(HttpStatusCode Status, string Body)> PostAsync(string url, params (string Key, string Value)[] form)
-    {
-        using var content = new FormUrlEncodedContent(form.Select(f => new KeyValuePair<string, string>(f.Key, f.Value)));
-        using var response = await CreateClient().PostAsync(url, content);
         return (response.StatusCode, await response.Content.ReadAsStringAsync());
     }
 
