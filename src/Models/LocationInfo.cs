@@ -5,5 +5,5 @@ namespace MDTWebAPI.Models;
 public class MDTLocationInfo
 {
     [Required]
-    public string DefaultGateway { get; set; } = null!;
+    public List<string> DefaultGateway { get; set; } = new();
 }

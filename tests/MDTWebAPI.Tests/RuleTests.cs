@@ -141,6 +141,20 @@ public class RuleTests : IDisposable
     }
 
     [Theory]
+    [InlineData("POST", "api/v1/RSettings?DefaultGateway=10.0.0.1&DefaultGateway=10.0.1.1")]
+    [InlineData("GET", "api/v1/RSettings?DefaultGateway=10.0.0.1&DefaultGateway=10.0.1.1")]
+    public async Task RoleLookup_TwoGateways_BringTheRolesOfBoth(string method, string url)
+    {
+        _api.Sql("INSERT INTO LocationRoles (Location, DefaultGateway, ID, Sequence, Role) VALUES ('HQ', '10.0.0.1', 1, 1, 'Lab'), ('Branch', '10.0.1.1', 2, 1, 'Branch'), ('Remote', '10.0.2.1', 3, 1, 'Remote');"
+            + "INSERT INTO RoleSettings (Role, ID) VALUES ('Lab', 1), ('Branch', 2), ('Remote', 3)");
+
+        var (status, body) = await _api.SendAsync(method, url);
+
+        Assert.Equal(HttpStatusCode.OK, status);
+        Assert.Equal(["Branch", "Lab"], ApiFactory.Column(body, "role").Order());
+    }
+
+    [Theory]
     [InlineData("POST", "api/v1/RApps?Make=Dell")]
     [InlineData("GET", "api/v1/RApps?Model=Latitude")]
     [InlineData("POST", "api/v1/RApps?Hostname=PC1")]

@@ -283,7 +283,7 @@ namespace MDTWebAPI.Controllers
 
                 // If we don't have any parameters, return a Bad Request
                 if (computerParameters.Count == 0 &&
-                    string.IsNullOrEmpty(locationParameters.DefaultGateway) &&
+                    locationParameters.DefaultGateway.Count == 0 &&
                     makemodelParameters.Count == 0)
                 {
                     return BadRequest();
@@ -370,7 +370,7 @@ namespace MDTWebAPI.Controllers
                 }
                 if (parameter.Key == "DefaultGateway")
                 {
-                    locationParameters.DefaultGateway = (string)parameter.Value!;
+                    locationParameters.DefaultGateway.AddRange(parameter.Value!);
                     if (queryOrder.Contains("DefaultGateway") is false)
                     {
                         queryOrder.Add("DefaultGateway");

@@ -228,7 +228,7 @@ namespace MDTWebAPI.Services
 
         public async Task<List<LocationRoles>> GetMDTLRolesAsync(MDTLocationInfo lModel)
         {
-            var result = await _db.LocationRoles.Where(a => a.DefaultGateway == lModel.DefaultGateway).ToListAsync();
+            var result = await _db.LocationRoles.Where(a => lModel.DefaultGateway.Contains(a.DefaultGateway)).ToListAsync();
             return result;
         }
 

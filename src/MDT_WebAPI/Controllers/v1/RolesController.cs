@@ -164,7 +164,7 @@ namespace MDTWebAPI.Controllers.v1
                 foreach (var parameter in parameters)
                     ParseParameter(computerParameters, locationParameters, makemodelParameters, queryOrder, parameter);
 
-                if (computerParameters.Count == 0 && String.IsNullOrEmpty(locationParameters.DefaultGateway) && makemodelParameters.Count == 0)
+                if (computerParameters.Count == 0 && locationParameters.DefaultGateway.Count == 0 && makemodelParameters.Count == 0)
                     return BadRequest();
 
                 if (queryOrder.Contains("MakeModel"))
@@ -235,7 +235,7 @@ namespace MDTWebAPI.Controllers.v1
 
                 if (parameter.Key == "DefaultGateway")
                 {
-                    locationParameters.DefaultGateway = parameter.Value!;
+                    locationParameters.DefaultGateway.AddRange(parameter.Value!);
 
                     if (!queryOrder.Contains("DefaultGateway"))
                         queryOrder.Add("DefaultGateway");
