@@ -1,7 +1,7 @@
 using Asp.Versioning;
 using MDTWebAPI.Entities;
 using MDTWebAPI.Models;
-using MDTSQLData = MDTWebAPI.Services.IMDTRepository;
+using MDTWebAPI.Services;
 using Microsoft.AspNetCore.Mvc;
 
 namespace MDTWebAPI.Controllers.v1
@@ -12,7 +12,7 @@ namespace MDTWebAPI.Controllers.v1
     public class ComputersController : ControllerBase
     {
         private readonly ILogger<ComputersController> _logger;
-        private readonly MDTSQLData _repo;
+        private readonly IMDTRepository _repo;
         private readonly bool _logInputParameters;
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace MDTWebAPI.Controllers.v1
         /// <param name="logger">Injected ILogger object for console logging</param>
         /// <param name="repo">Injected service dependency.</param>
         /// <param name="config">Injected IConfiguration appsettings.json reference</param>
-        public ComputersController(ILogger<ComputersController> logger, MDTSQLData repo, IConfiguration config)
+        public ComputersController(ILogger<ComputersController> logger, IMDTRepository repo, IConfiguration config)
         {
             _logger = logger;
             _repo = repo;
