@@ -19,7 +19,6 @@ namespace MDTWebAPI.Services
 
         public async Task<List<ComputerAdministrators>> GetCAdminsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            List<ComputerAdministrators> dbCSettings = new List<ComputerAdministrators>();
             System.Linq.Expressions.Expression<Func<ComputerAdministrators, bool>> predicate;
 
             predicate = PredicateBuilder.False<ComputerAdministrators>();
@@ -53,7 +52,6 @@ namespace MDTWebAPI.Services
 
         public async Task<List<ComputerApplications>> GetCAppsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            List<ComputerApplications> dbCSettings = new List<ComputerApplications>();
             System.Linq.Expressions.Expression<Func<ComputerApplications, bool>> predicate;
 
             predicate = PredicateBuilder.False<ComputerApplications>();
@@ -88,7 +86,6 @@ namespace MDTWebAPI.Services
 
         public async Task<List<ComputerPackages>> GetCPackagesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            List<ComputerPackages> dbCSettings = new List<ComputerPackages>();
             System.Linq.Expressions.Expression<Func<ComputerPackages, bool>> predicate;
 
             predicate = PredicateBuilder.False<ComputerPackages>();
@@ -121,7 +118,6 @@ namespace MDTWebAPI.Services
 
         public async Task<List<ComputerRoles>> GetCRolesAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            List<ComputerRoles> dbCSettings = new List<ComputerRoles>();
             System.Linq.Expressions.Expression<Func<ComputerRoles, bool>> predicate;
 
             predicate = PredicateBuilder.False<ComputerRoles>();
@@ -153,7 +149,6 @@ namespace MDTWebAPI.Services
 
         public async Task<List<ComputerSettings>> GetCSettingsAsync(IEnumerable<KeyValuePair<string, string>> inputParameters)
         {
-            List<ComputerSettings> dbCSettings = new List<ComputerSettings>();
             System.Linq.Expressions.Expression<Func<ComputerSettings, bool>> predicate;
            
             predicate = PredicateBuilder.False<ComputerSettings>();
