@@ -357,12 +357,12 @@ namespace MDTWebAPI.Controllers
 
         private static void ParseParameter(Dictionary<string, string> computerParameters, MDTLocationInfo locationParameters, Dictionary<string, string> makemodelParameters, List<string> queryOrder, KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues> parameter)
         {
-            if (string.IsNullOrEmpty((string)parameter.Value) is false)
+            if (string.IsNullOrEmpty(parameter.Value) is false)
             {
                 if (parameter.Key == "AssetTag" || parameter.Key == "UUID" || parameter.Key == "SerialNumber" || parameter.Key == "MacAddress")
                 {
                     // Add computer information to computer dictionary
-                    computerParameters.Add(parameter.Key, (string)parameter.Value!);
+                    computerParameters.Add(parameter.Key, parameter.Value!);
                     if (queryOrder.Contains("Computer") is false)
                     {
                         queryOrder.Add("Computer");
@@ -378,7 +378,7 @@ namespace MDTWebAPI.Controllers
                 }
                 if (parameter.Key == "Make" || parameter.Key == "Model")
                 {
-                    makemodelParameters.Add(parameter.Key, (string)parameter.Value!);
+                    makemodelParameters.Add(parameter.Key, parameter.Value!);
                     if (queryOrder.Contains("MakeModel") is false)
                     {
                         queryOrder.Add("MakeModel");
