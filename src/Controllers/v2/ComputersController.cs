@@ -197,7 +197,7 @@ public class ComputersController(
         catch (Exception ex)
         {
             _logger.LogError("{Exception}", ex.Message);
-            return StatusCode(500, "Somthing went wrong on the server with your request. Please validate the input and try again.");
+            return StatusCode(StatusCodes.Status500InternalServerError, "Somthing went wrong on the server with your request. Please validate the input and try again.");
         }
     }
 

@@ -49,7 +49,7 @@ namespace MDTWebAPI.Controllers.v1
         /// <param name="rModel.MDTRoleInfo.Make">Make/Model: Computer Make</param>
         /// <param name="rModel.MDTRoleInfo.Model">Make/Model: Computer Model</param>
         [HttpPost("api/v{version:apiVersion}/RSettings")]
-        [ProducesResponseType(typeof(RoleSettings), 200)]
+        [ProducesResponseType(typeof(RoleSettings), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -74,7 +74,7 @@ namespace MDTWebAPI.Controllers.v1
         /// <param name="rModel.MDTRoleInfo.Make">Make/Model: Computer Make</param>
         /// <param name="rModel.MDTRoleInfo.Model">Make/Model: Computer Model</param>
         [HttpPost("api/v{version:apiVersion}/RPackages")]
-        [ProducesResponseType(typeof(RolePackages), 200)]
+        [ProducesResponseType(typeof(RolePackages), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -99,7 +99,7 @@ namespace MDTWebAPI.Controllers.v1
         /// <param name="rModel.MDTRoleInfo.Make">Make/Model: Computer Make</param>
         /// <param name="rModel.MDTRoleInfo.Model">Make/Model: Computer Model</param>
         [HttpPost("api/v{version:apiVersion}/RApps")]
-        [ProducesResponseType(typeof(RoleApplications), 200)]
+        [ProducesResponseType(typeof(RoleApplications), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -124,7 +124,7 @@ namespace MDTWebAPI.Controllers.v1
         /// <param name="rModel.MDTRoleInfo.Make">Make/Model: Computer Make</param>
         /// <param name="rModel.MDTRoleInfo.Model">Make/Model: Computer Model</param>
         [HttpPost("api/v{version:apiVersion}/RAdmins")]
-        [ProducesResponseType(typeof(RoleAdministrators), 200)]
+        [ProducesResponseType(typeof(RoleAdministrators), StatusCodes.Status200OK)]
         [ProducesResponseType(StatusCodes.Status400BadRequest)]
         [ProducesResponseType(StatusCodes.Status401Unauthorized)]
         [ProducesResponseType(StatusCodes.Status404NotFound)]
@@ -216,7 +216,7 @@ namespace MDTWebAPI.Controllers.v1
             {
                 _logger.LogError("{Exception}", ex.Message);
                 
-                return StatusCode(500, "Somthing went wrong on the server with your request. Please validate the input and try again.");
+                return StatusCode(StatusCodes.Status500InternalServerError, "Somthing went wrong on the server with your request. Please validate the input and try again.");
             }
         }
 

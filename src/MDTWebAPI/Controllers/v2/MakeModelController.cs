@@ -194,7 +194,7 @@ namespace MDTWebAPI.Controllers.v2
             catch (Exception ex)
             {
                 _logger.LogError("{Exception}", ex.Message);
-                return StatusCode(500, "Somthing went wrong on the server with your request. Please validate the input and try again."); // 500
+                return StatusCode(StatusCodes.Status500InternalServerError, "Somthing went wrong on the server with your request. Please validate the input and try again."); // 500
             }
         }
     }
