@@ -114,12 +114,12 @@ namespace MDTWebAPI.Controllers.v1
                         }
                         return Ok(mmpackages);
                     case "MMApps":
-                        var mmlapplications = await _repo.GetMMAppsAsync(mmModel);
-                        if (mmlapplications.Count == 0)
+                        var mmapplications = await _repo.GetMMAppsAsync(mmModel);
+                        if (mmapplications.Count == 0)
                         {
                             return NotFound();
                         }
-                        return Ok(mmlapplications);
+                        return Ok(mmapplications);
                     case "MMAdmins":
                         var mmadministrators = await _repo.GetMMAdminsAsync(mmModel);
                         if (mmadministrators.Count == 0)
