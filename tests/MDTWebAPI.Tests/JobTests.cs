@@ -3,7 +3,7 @@ using Xunit;
 
 namespace MDTWebAPI.Tests;
 
-/// <summary>One short test per job of shared/JOBS.md.</summary>
+/// <summary>One short test per lookup, v1 and v2, then the logging setting and the start.</summary>
 public class JobTests : IDisposable
 {
     private readonly ApiFactory _api = new();
@@ -11,7 +11,7 @@ public class JobTests : IDisposable
     public void Dispose() => _api.Dispose();
 
     [Fact]
-    public async Task Job1_ComputerLookupV1_PostsSerialNumberAndGetsTheRow()
+    public async Task ComputerLookupV1_PostsSerialNumberAndGetsTheRow()
     {
         _api.Sql("INSERT INTO ComputerSettings (SerialNumber, ID, OSDComputerName) VALUES ('SN1', 1, 'PC1'), ('SN2', 2, 'PC2')");
 
@@ -22,7 +22,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job2_ComputerLookupV1ByQuery_GetsTheAdministratorsOfAnAssetTag()
+    public async Task ComputerLookupV1ByQuery_GetsTheAdministratorsOfAnAssetTag()
     {
         _api.Sql("INSERT INTO ComputerAdministrators (AssetTag, ID, Sequence, Administrators) VALUES ('AT1', 1, 1, 'CORP\\admin1'), ('AT2', 2, 1, 'CORP\\admin2')");
 
@@ -33,7 +33,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job3_ComputerLookupV2_GetsThePackagesOfAUuid()
+    public async Task ComputerLookupV2_GetsThePackagesOfAUuid()
     {
         _api.Sql("INSERT INTO ComputerPackages (UUID, ID, Sequence, Packages) VALUES ('U1', 1, 1, 'PKG1'), ('U2', 2, 1, 'PKG2')");
 
@@ -44,7 +44,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job4_LocationLookupV1_PostsAGatewayAndGetsItsSettings()
+    public async Task LocationLookupV1_PostsAGatewayAndGetsItsSettings()
     {
         _api.Sql("INSERT INTO LocationSettings (Location, DefaultGateway, ID, OSDComputerName) VALUES ('HQ', '10.0.0.1', 1, 'HQ-PC'), ('Branch', '10.0.1.1', 2, 'BR-PC')");
 
@@ -55,7 +55,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job5_LocationLookupV2_GetsTheApplicationsOfAGateway()
+    public async Task LocationLookupV2_GetsTheApplicationsOfAGateway()
     {
         _api.Sql("INSERT INTO LocationApplications (Location, DefaultGateway, ID, Sequence, Applications) VALUES ('HQ', '10.0.0.1', 1, 1, 'APP1'), ('Branch', '10.0.1.1', 2, 1, 'APP2')");
 
@@ -66,7 +66,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job6_MakeModelLookupV1_PostsMakeAndModelAndGetsTheAdministrators()
+    public async Task MakeModelLookupV1_PostsMakeAndModelAndGetsTheAdministrators()
     {
         _api.Sql("INSERT INTO MakeModelAdministrators (Make, Model, ID, Sequence, Administrators) VALUES ('Dell', 'Latitude', 1, 1, 'CORP\\dell'), ('Dell', 'OptiPlex', 2, 1, 'CORP\\optiplex')");
 
@@ -77,7 +77,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job7_MakeModelLookupV2_GetsThePackagesOfAMakeAndModel()
+    public async Task MakeModelLookupV2_GetsThePackagesOfAMakeAndModel()
     {
         _api.Sql("INSERT INTO MakeModelPackages (Make, Model, ID, Sequence, Packages) VALUES ('HP', 'EliteBook', 1, 1, 'HP-PKG'), ('HP', 'ProBook', 2, 1, 'PRO-PKG')");
 
@@ -88,7 +88,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job8_RoleLookupV1_GetsTheSettingsOfTheMakeAndModelRole()
+    public async Task RoleLookupV1_GetsTheSettingsOfTheMakeAndModelRole()
     {
         _api.Sql("INSERT INTO MakeModelRoles (Make, Model, ID, Sequence, Role) VALUES ('Dell', 'Latitude', 1, 1, 'Laptops');"
             + "INSERT INTO RoleSettings (Role, ID, OSDComputerName) VALUES ('Laptops', 1, 'LAPTOP'), ('Desktops', 2, 'DESKTOP')");
@@ -100,7 +100,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job9_RoleLookupV1ByQuery_GetsThePackagesOfTheGatewayRole()
+    public async Task RoleLookupV1ByQuery_GetsThePackagesOfTheGatewayRole()
     {
         _api.Sql("INSERT INTO LocationRoles (Location, DefaultGateway, ID, Sequence, Role) VALUES ('HQ', '10.0.0.1', 1, 1, 'Lab');"
             + "INSERT INTO RolePackages (Role, ID, Sequence, Packages) VALUES ('Lab', 1, 1, 'LAB-PKG'), ('Office', 2, 1, 'OFFICE-PKG')");
@@ -112,7 +112,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job10_RoleLookupV2_GetsTheAdministratorsOfARole()
+    public async Task RoleLookupV2_GetsTheAdministratorsOfARole()
     {
         _api.Sql("INSERT INTO RoleAdministrators (Role, ID, Sequence, Administrators) VALUES ('Kiosk', 1, 1, 'CORP\\kiosk'), ('Lab', 2, 1, 'CORP\\lab')");
 
@@ -123,7 +123,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public async Task Job11_LogInputParameters_LogsTheReceivedParametersOnlyWhenTrue()
+    public async Task LogInputParameters_LogsTheReceivedParametersOnlyWhenTrue()
     {
         using var logging = new ApiFactory(logInputParameters: true);
 
@@ -135,7 +135,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job12_Start_CreatesTheTablesInTheConfiguredDatabase()
+    public void Start_CreatesTheTablesInTheConfiguredDatabase()
     {
         Assert.Equal(20L, _api.Sql("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'"));
     }
